@@ -1,0 +1,55 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+
+using TalsatecSharedClasses;
+using MyToolkit.Messaging;
+using USBCreator.Helpers;
+using USBCreator.View_Models;
+
+namespace USBCreator.User_Controls
+{
+  /// <summary>
+  /// Interaction logic for DownloadZips.xaml
+  /// </summary>
+  public partial class DownloadZips : UserControl
+  {
+    private UserControl mContent;
+
+    /// <summary>
+    /// Waits for the download result. An error reports a failed download and ends the application.
+    /// Success moves on to protecting the drive.
+    /// </summary>
+    public DownloadZips(UserControl content)
+    {
+      Messenger.Default.Register<Message>(this, new Action<Message>(MessageReceived));
+
+      InitializeComponent();
+
+      mContent = content;
+    }
+
+    private void MessageReceived(Message msg)
+    {
+      if (msg.messageType == MessageType.Error)
+      {
+        System.Windows.MessageBox.Show("Failed download! Please check you are online and try again.", Application.Current.MainWindow.Title,
+                                        MessageBoxButton.OK, MessageBoxImage.Exclamation);
+        Application.Current.Shutdown();
+        return;
+      }
+
+      if (msg.messageType == MessageType.SuccessProceed)
+      {
+        Messenger.Default.Deregister<Message>(this);
+
+        // The page is swapped through the dispatcher so the change happens on the UI thread.
+        Application.Current.Dispatcher.Invoke(delegate
+        {
+          mContent.Content = new ProtectDrive(mContent);
+        });
+      }
+    }
+  }
+}
