@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using TalsatecSharedClasses;
 using MyToolkit.Messaging;
 using USBCreator.Helpers;
 using USBCreator.View_Models;
@@ -41,7 +40,7 @@ namespace USBCreator.User_Controls
           {
             // Full installs on Windows choose a language first. Other systems go straight to
             // voices.
-            if (App.ProductOperatingSystem == TalsatecSharedClasses.OperatingSystem.Windows)
+            if (App.ProductOperatingSystem == Helpers.OperatingSystem.Windows)
             {
               mContent.Content = new SelectLanguage(mContent);
             }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 
-using TalsatecSharedClasses;
 using MyToolkit.Messaging;
 using USBCreator.Helpers;
 using USBCreator.View_Models;

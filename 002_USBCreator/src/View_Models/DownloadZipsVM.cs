@@ -237,7 +237,7 @@ namespace USBCreator.View_Models
 
         private void SetupDownloads()
         {
-            _ = App.DownloadLink.InnerText;
+            this.mDownloads.Add(new ItemToDownload(App.ProductDisplayName, App.DownloadLink.InnerText, App.InstallPath));
 
             if (App.InstallState != InstallState.ScreenRulerInstall
                 && App.InstallState != InstallState.ScreenRulerUpgrade)

@@ -14,7 +14,6 @@ using USBCreator.Helpers;
 using USBCreator.Models;
 using USBCreator.User_Controls;
 
-using TalsatecSharedClasses;
 using Protection.Net;
 
 namespace USBCreator.View_Models

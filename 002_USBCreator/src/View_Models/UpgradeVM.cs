@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Shell;
 using USBCreator.Helpers;
 using USBCreator.Models;
+using OperatingSystem = USBCreator.Helpers.OperatingSystem;
 
 namespace USBCreator.View_Models
 {
@@ -209,7 +210,7 @@ namespace USBCreator.View_Models
             }
             else
             {
-                if (App.ProductOperatingSystem == OperatingSystemType.Windows) //.prod setup (install)
+                if (App.ProductOperatingSystem == OperatingSystem.Windows) //.prod setup (install)
                 {
                     using (var extractor = new Extractor())
                     {
