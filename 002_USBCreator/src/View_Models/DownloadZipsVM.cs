@@ -23,6 +23,7 @@ namespace USBCreator.View_Models
     {
         private string mCurrentStatus = "Downloading";
         private double mInstallProgress;
+        private double mInstallProgressValue;
         private bool mIndeterminateStatus;
         private int mItemIndex;
         private bool mProgressPercentageVisible = true;
@@ -68,16 +69,16 @@ namespace USBCreator.View_Models
 
         public double InstallProgress
         {
-            get => this.mInstallProgress;
+            get => this.mInstallProgressValue;
 
             set
             {
-                if (this.mInstallProgress == value)
+                if (this.mInstallProgressValue == value)
                 {
                     return;
                 }
 
-                this.mInstallProgress = value;
+                this.mInstallProgressValue = value;
                 this.OnPropertyChanged(new PropertyChangedEventArgs(nameof(this.InstallProgress)));
             }
         }
@@ -482,8 +483,8 @@ namespace USBCreator.View_Models
             }
             else
             {
-                // Later items add to the stored progress, which the assignment below also updates
-                // on each event.
+                // Later items add to the base stored for the item, which the assignment below
+                // leaves as it is.
                 percentageComplete =
                     this.mInstallProgress + (((e.ProgressPercentage / (this.mDownloads.Count - 1.0)) / 2) / 2);
             }

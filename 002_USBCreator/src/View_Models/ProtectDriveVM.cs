@@ -100,7 +100,7 @@ namespace USBCreator.View_Models
 
             // Talsatec read is the only one without the driver on Windows
             string directoryName = new DirectoryInfo(path).Parent.Name; // Without parent name it generates key.ini which forces TalsatecRead to magnify even if within the rest of the configuration it says Voice
-            if (directoryName.ToUpper().Contains("CLAROREAD") && App.ProductOperatingSystem == OperatingSystem.Windows && !directoryName.ToUpper().Contains("CLAROREAD FILES"))
+            if (directoryName.ToUpper().Contains("TALSATECREAD") && App.ProductOperatingSystem == OperatingSystem.Windows && !directoryName.ToUpper().Contains("TALSATECREAD FILES"))
             {
                 IniHelper.SetIniValue(PROTECTION_SECTION, PROTECTION_KEY, path, "X"); // create the Constrol Panel Location thing that tells magnifier not to start up first time
                 string keyFilePath = path;
