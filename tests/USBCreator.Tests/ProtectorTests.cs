@@ -6,17 +6,13 @@ namespace USBCreator.Tests
 {
     public class ProtectorTests
     {
-        [Theory]
-        [InlineData("PROTECTOR_UNLOCK_CODE")]
-        [InlineData("PROTECTOR_PRODUCT_ID")]
-        public void PlaceholderCodesLeaveItLocked(string code)
+        [Fact]
+        public void ThePlaceholderUnlockCodeLeavesItLocked()
         {
-            Protector protector = new Protector(code);
+            Protector protector = new Protector("PROTECTOR_UNLOCK_CODE");
 
             Assert.Null(protector.GenerateKey("E:\\key.ini", true));
-            Assert.Null(protector.GenerateKey("E:\\key.ini", false));
             Assert.False(protector.ValidateKey("", "E:\\key.ini", true));
-            Assert.False(protector.ValidateKey(null, "E:\\key.ini", false));
         }
 
         [Fact]

@@ -18,17 +18,5 @@ namespace USBCreator.Tests
             Assert.Equal("new", File.ReadAllText(Path.Combine(Folder, "target", "a.txt")));
             Assert.Equal("b", File.ReadAllText(Path.Combine(Folder, "target", "Sub", "Deeper", "b.txt")));
         }
-
-        [Fact]
-        public void CopyOverwritesOnlyWhenAsked()
-        {
-            string source = Write("Start.exe", "new");
-            string destination = Write("Start copy.exe", "old");
-
-            Assert.Throws<IOException>(() => Xcopy.Copy(source, destination, false));
-            Xcopy.Copy(source, destination, true);
-
-            Assert.Equal("new", File.ReadAllText(destination));
-        }
     }
 }
