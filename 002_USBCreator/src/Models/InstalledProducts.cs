@@ -13,7 +13,7 @@ namespace USBCreator.Models
 
         public List<Product> Products { get; } = new List<Product>();
 
-        public List<Voice> Voices { get; set; } = new List<Voice>();
+        public List<Voice> Voices { get; } = new List<Voice>();
 
         /// <summary>
         /// Reads the file at path, or starts empty where it is absent. Save writes back to path.

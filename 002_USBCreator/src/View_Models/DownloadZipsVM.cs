@@ -6,6 +6,7 @@ namespace USBCreator.View_Models
     using System.IO;
     using System.Linq;
     using System.Net;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Shell;
     using Helpers;
@@ -38,8 +39,17 @@ namespace USBCreator.View_Models
             try
             {
                 // Task.Run returns at once, so this catch only sees failures in starting the task.
-                // Exceptions raised inside InstallUSB do not arrive here.
-                Task.Run(() => { this.InstallUSB(); });
+                // An exception raised inside InstallUSB faults its task, and the continuation
+                // reports it the same way on the page's thread.
+                Task.Run(() => this.InstallUSB()).ContinueWith(
+                    task =>
+                    {
+                        Helpers.Logging.Log("Error downloading: " + task.Exception.InnerException.Message);
+                        Messenger.Default.Send(new Message(MessageType.Error, task.Exception.InnerException.Message));
+                    },
+                    CancellationToken.None,
+                    TaskContinuationOptions.OnlyOnFaulted,
+                    TaskScheduler.FromCurrentSynchronizationContext());
                 return;
             }
             catch (Exception exception)
@@ -131,7 +141,7 @@ namespace USBCreator.View_Models
             }
         }
 
-        private async void InstallUSB()
+        private async Task InstallUSB()
         {
             App.ProgressState = TaskbarItemProgressState.Normal;
             // Handlers are attached before any download starts, so progress for the first archive
@@ -142,12 +152,20 @@ namespace USBCreator.View_Models
 
             if (App.InstallState == InstallState.ScreenRulerReplace)
             {
-                // All four deletions share one try, so the first failure, such as a missing
-                // folder, skips the rest and is ignored.
+                // Either folder may be absent, since the drive holds ScreenRuler or TalsatecView.
+                // Other failures skip the rest and are ignored.
                 try
                 {
-                    new DirectoryInfo(Path.Combine(App.InstallPath, "ScreenRuler")).Delete(true);
-                    new DirectoryInfo(Path.Combine(App.InstallPath, "TalsatecView")).Delete(true);
+                    if (Directory.Exists(Path.Combine(App.InstallPath, "ScreenRuler")))
+                    {
+                        new DirectoryInfo(Path.Combine(App.InstallPath, "ScreenRuler")).Delete(true);
+                    }
+
+                    if (Directory.Exists(Path.Combine(App.InstallPath, "TalsatecView")))
+                    {
+                        new DirectoryInfo(Path.Combine(App.InstallPath, "TalsatecView")).Delete(true);
+                    }
+
                     File.Delete(Path.Combine(App.USBDriveRootPath, "Start ScreenRuler.exe"));
                     File.Delete(Path.Combine(App.USBDriveRootPath, "Start TalsatecView.exe"));
                 }
@@ -274,7 +292,13 @@ namespace USBCreator.View_Models
                 using (Extractor extractor = new Extractor())
                 {
                     extractor.ProgressUpdated += this.ExtractionProgress;
-                    extractor.ErrorReceived += o => { System.Console.WriteLine(o); };
+                    extractor.ErrorReceived += err =>
+                    {
+                        if (err != "" && err != null)
+                        {
+                            throw new Exception(err);
+                        }
+                    };
                     extractor.Extract(this.mDownloadPath, this.mDownloads[this.mItemIndex].TargetPath);
                 }
             }
@@ -286,8 +310,9 @@ namespace USBCreator.View_Models
                 using (Extractor extractor = new Extractor())
                 {
                     extractor.ProgressUpdated += this.ExtractionProgress;
-                    // Errors from this extraction throw and stop the voice step. The other
-                    // extractors only write errors to the console.
+                    // Errors from this extraction throw and stop the voice step, as for the
+                    // archives above. The Payload~ and launcher extractors only write errors to
+                    // the console.
                     extractor.ErrorReceived += err =>
                     {
                         if (err != "" && err != null)
@@ -496,14 +521,14 @@ namespace USBCreator.View_Models
         }
 
         /// <summary>
-        /// Marks the taskbar as failed before raising the download error as an IOException.
+        /// Marks the taskbar as failed. The download error itself faults the awaited download
+        /// task, so it leaves InstallUSB.
         /// </summary>
         private void DownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
             if (e.Error != null)
             {
                 App.ProgressState = TaskbarItemProgressState.Error;
-                throw new IOException(e.Error.Message);
             }
         }
 
@@ -705,7 +730,7 @@ namespace USBCreator.View_Models
                     return "it-IT";
                 case "CS":
                 case "CZ":
-                    return "cs-CK";
+                    return "cs-CZ";
                 case "DA":
                     return "da-DK";
                 case "DE":

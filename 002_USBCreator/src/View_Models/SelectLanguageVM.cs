@@ -91,7 +91,7 @@ namespace USBCreator.View_Models
         {
             if (e.PropertyName == "SelectedItem")
             {
-                App.UserSelectedLanguageCode = SelectedItem.Name;
+                App.UserSelectedLanguageCode = SelectedItem?.Name;
             }
         }
 

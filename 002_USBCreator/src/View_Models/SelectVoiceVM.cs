@@ -104,18 +104,16 @@ namespace USBCreator.View_Models
 
         private void Watcher(object sender, PropertyChangedEventArgs e)
         {
-            Task.Run(() =>
+            // Runs on the thread that toggled the voice, so the selection keeps the order of the toggles
+            if (e.PropertyName == "IsChecked")
             {
-                if (e.PropertyName == "IsChecked")
-                {
-                    if ((sender as Voice).IsChecked)
-                        mSelectedVoices.Add((Voice)sender);
-                    else
-                        mSelectedVoices.Remove((Voice)sender);
+                if ((sender as Voice).IsChecked)
+                    mSelectedVoices.Add((Voice)sender);
+                else
+                    mSelectedVoices.Remove((Voice)sender);
 
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("VoiceSelected"));
-                }
-            });
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("VoiceSelected"));
+            }
         }
 
         private void SelectItem(Voice voice)

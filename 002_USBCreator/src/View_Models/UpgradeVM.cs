@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Shell;
 using USBCreator.Helpers;
@@ -67,7 +68,12 @@ namespace USBCreator.View_Models
         {
             try
             {
-                Task.Run(UpgradeUSB);
+                // A failure inside UpgradeUSB faults its task and is reported here on the page's thread
+                Task.Run(UpgradeUSB).ContinueWith(task =>
+                {
+                    Logging.Log("Error downloading: " + task.Exception.InnerException.Message);
+                    Messenger.Default.Send(new Message(MessageType.Error, task.Exception.InnerException.Message));
+                }, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception e)
             {
@@ -82,7 +88,7 @@ namespace USBCreator.View_Models
         /// It sets all necessary components of the installer, downloads each item
         /// and starts the installation process.
         /// </summary>
-        private async void UpgradeUSB()
+        private async Task UpgradeUSB()
         {
             App.ProgressState = TaskbarItemProgressState.Normal;
             mDownloader.DownloadProgressChanged += DownloadProgress;
@@ -216,7 +222,13 @@ namespace USBCreator.View_Models
                     {
 
                         extractor.ProgressUpdated += ExtractionProgress;
-                        extractor.ErrorReceived += (string error) => { Console.WriteLine(error); };
+                        extractor.ErrorReceived += (string err) =>
+                        {
+                            if (err != "" && err != null)
+                            {
+                                throw new Exception(err);
+                            }
+                        };
 
                         extractor.Extract(mDownloadPath, mDownloads[mItemIndex].TargetPath);
                     }
@@ -335,12 +347,12 @@ namespace USBCreator.View_Models
             if (App.InstallState != InstallState.ScreenRulerInstall && App.InstallState != InstallState.ScreenRulerUpgrade)
             {
                 IEnumerable<Voice> source = App.Voices.Where((Voice voice) => voice.Name != null);
-                if (App.InstallState == InstallState.Upgrade)
+                if (App.InstallState == InstallState.Upgrade || App.InstallState == InstallState.Voices)
                 {
                     App.InstalledProducts.Voices.RemoveAll((Voice v) => v.OperatingSystem == App.ProductOperatingSystem);
                 }
 
-                App.InstalledProducts.Voices = source.ToList();
+                App.InstalledProducts.Voices.AddRange(source);
             }
 
             App.InstalledProducts.Save();
@@ -367,7 +379,7 @@ namespace USBCreator.View_Models
             }
             else
             {
-                offsetPercent = mInstallProgress + e.ProgressPercentage / (mDownloads.Count - 1.0) / 2.0 / 2.0;
+                offsetPercent = mInstallProgress + e.ProgressPercentage / (double)mDownloads.Count / 2.0;
             }
 
             InstallProgress = offsetPercent;
@@ -376,15 +388,15 @@ namespace USBCreator.View_Models
         }
 
         /// <summary>
-        /// Checks the result of a finished download and throws an IOException if an error occured.
+        /// Checks the result of a finished download and marks the taskbar as failed if an error occured.
+        /// The error itself faults the awaited download task, so it leaves UpgradeUSB.
         /// </summary>
-        /// <param name="e">Check Error member and e.Error.Message fo Exception message</param>
+        /// <param name="e">Check Error member</param>
         private void DownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
             if (e.Error != null)
             {
                 App.ProgressState = TaskbarItemProgressState.Error;
-                throw new IOException(e.Error.Message);
             }
         }
 
@@ -412,7 +424,7 @@ namespace USBCreator.View_Models
             }
             else
             {
-                offsetPercent = mInstallProgress + percent / (mDownloads.Count - 1.0) / 2.0 / 2.0;
+                offsetPercent = mInstallProgress + percent / (double)mDownloads.Count / 2.0;
             }
 
             InstallProgress = offsetPercent;
@@ -604,7 +616,7 @@ namespace USBCreator.View_Models
                     return "it-IT";
                 case "CS":
                 case "CZ":
-                    return "cs-CK";
+                    return "cs-CZ";
                 case "DA":
                     return "da-DK";
                 case "DE":
