@@ -367,10 +367,10 @@ namespace USBCreator
             // Returns one of the three enumeration values
             XmlDocument doc = new XmlDocument();
             Random random = new Random();
-            string fingerPrint = "http://www.keyserver.example/licensing/license1.php?language=" + CultureInfo.CurrentCulture.Name + "" + "&fingerprint=" + random.Next() + "&key=" + LicenceKey;
+            string requestURL = "http://www.keyserver.example/licensing/license1.php?language=" + CultureInfo.CurrentCulture.Name + "" + "&fingerprint=" + random.Next() + "&key=" + LicenceKey;
             try
             {
-                doc.Load(fingerPrint);
+                doc.Load(requestURL);
             }
             catch
             {

@@ -23,7 +23,7 @@ namespace USBCreator.View_Models
     public class DownloadZipsVM : INotifyPropertyChanged
     {
         private string mCurrentStatus = "Downloading";
-        private double mInstallProgress;
+        private double mBaseProgress;
         private double mInstallProgressValue;
         private bool mIndeterminateStatus;
         private int mItemIndex;
@@ -198,7 +198,7 @@ namespace USBCreator.View_Models
                 // Writes the field rather than the property, so no change is raised; later
                 // progress events add to this base. With three downloads, index 1 starts at 50 and
                 // index 2 at 75.
-                this.mInstallProgress = 50 + ((50.0 / (this.mDownloads.Count - 1.0)) * (this.mItemIndex - 1.0));
+                this.mBaseProgress = 50 + ((50.0 / (this.mDownloads.Count - 1.0)) * (this.mItemIndex - 1.0));
 
                 // Extraction reads mDownloadPath and mItemIndex, so it is awaited before the loop
                 // moves them on.
@@ -282,7 +282,7 @@ namespace USBCreator.View_Models
             this.CurrentStatus = $"Extracting {this.mDownloads[this.mItemIndex].Name} to drive...";
             // Truncates the current progress to a whole number. Extraction progress for later
             // items adds onto this value.
-            this.mInstallProgress = (int)this.InstallProgress;
+            this.mBaseProgress = (int)this.InstallProgress;
 
             // Windows archives, and macOS archives other than voices, unpack straight to their
             // target path.
@@ -511,7 +511,7 @@ namespace USBCreator.View_Models
                 // Later items add to the base stored for the item, which the assignment below
                 // leaves as it is.
                 percentageComplete =
-                    this.mInstallProgress + (((e.ProgressPercentage / (this.mDownloads.Count - 1.0)) / 2) / 2);
+                    this.mBaseProgress + (((e.ProgressPercentage / (this.mDownloads.Count - 1.0)) / 2) / 2);
             }
 
             this.InstallProgress = percentageComplete;
@@ -546,7 +546,7 @@ namespace USBCreator.View_Models
             else
             {
                 percentageComplete =
-                    this.mInstallProgress + (((percent / (this.mDownloads.Count - 1.0)) / 2) / 2);
+                    this.mBaseProgress + (((percent / (this.mDownloads.Count - 1.0)) / 2) / 2);
             }
 
             this.InstallProgress = percentageComplete;

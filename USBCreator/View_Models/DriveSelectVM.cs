@@ -114,7 +114,7 @@ namespace USBCreator.View_Models
 
       // Only products for the current operating system count. The query is lazy and runs again on
       // each Count or FirstOrDefault.
-      var installedProductName = App.InstalledProducts
+      var installedProducts = App.InstalledProducts
         .Products
         .Where(product => product.OperatingSystem == App.ProductOperatingSystem);
 
@@ -123,7 +123,7 @@ namespace USBCreator.View_Models
       {
         // No products at all, or none for this OS, gives NA. A same-OS product with no key.ini, or
         // with a key that fails validation, gives NotValid.
-        if (installedProductName.Count() > 0)
+        if (installedProducts.Count() > 0)
         {
           if (File.Exists(Path.Combine(App.InstallPath, "key.ini")))
           {
@@ -168,9 +168,9 @@ namespace USBCreator.View_Models
       }
 
       Product product = null;
-      if (installedProductName != null)
+      if (installedProducts != null)
       {
-        product = installedProductName.FirstOrDefault();
+        product = installedProducts.FirstOrDefault();
       }
 
       if (App.LicenceKeyState == LicenceKeyState.Valid)

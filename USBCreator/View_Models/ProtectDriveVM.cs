@@ -57,9 +57,9 @@ namespace USBCreator.View_Models
                     };
                     directories = new DirectoryInfo(App.InstallPath).GetDirectories().Where(directory => allowedDirectories.Contains(directory.Name)).ToList();
 
-                    foreach (DirectoryInfo value in directories)
+                    foreach (DirectoryInfo directory in directories)
                     {
-                        string path = Path.Combine(value.FullName, "key.ini");
+                        string path = Path.Combine(directory.FullName, "key.ini");
                         CreateKeyFile(path);
                     }
                 }
@@ -67,9 +67,9 @@ namespace USBCreator.View_Models
                 {
                     directories = new DirectoryInfo(App.InstallPath).GetDirectories().Where(directory => directory.Name.Contains(".app")).ToList();
 
-                    foreach (DirectoryInfo value in directories)
+                    foreach (DirectoryInfo directory in directories)
                     {
-                        CreateKeyFile(Path.Combine(value.FullName, "Contents", "license.ini"));
+                        CreateKeyFile(Path.Combine(directory.FullName, "Contents", "license.ini"));
 
                     }
                 }

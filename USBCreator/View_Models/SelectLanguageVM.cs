@@ -100,13 +100,13 @@ namespace USBCreator.View_Models
             CultureInfo systemCulture = System.Globalization.CultureInfo.CurrentUICulture;
             foreach (string talsatecLanguageName in App.TALSATEC_LANGUAGE_NAMES)
             {
-                CultureInfo value = new CultureInfo(talsatecLanguageName);
-                Languages.Add(value);
+                CultureInfo culture = new CultureInfo(talsatecLanguageName);
+                Languages.Add(culture);
 
                 // check if system culture equals we have and change select item
-                if (value.Name == systemCulture.Name)
+                if (culture.Name == systemCulture.Name)
                 {
-                    SelectedItem = value;
+                    SelectedItem = culture;
                 }
             }
         }

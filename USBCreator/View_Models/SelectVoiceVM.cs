@@ -136,31 +136,31 @@ namespace USBCreator.View_Models
                     break;
             }
 
-            foreach (XmlNode value in xmlDoc.GetElementsByTagName("file"))
+            foreach (XmlNode fileNode in xmlDoc.GetElementsByTagName("file"))
             {
                 Voice voice = new Voice
                 {
-                    Name = value.SelectSingleNode("name").InnerText,
-                    FileName = value.SelectSingleNode("filename").InnerText,
-                    DownloadLink = value.SelectSingleNode("downloadLink").InnerText,
-                    Size = double.Parse(value.SelectSingleNode("size").InnerText, System.Globalization.CultureInfo.InvariantCulture),
+                    Name = fileNode.SelectSingleNode("name").InnerText,
+                    FileName = fileNode.SelectSingleNode("filename").InnerText,
+                    DownloadLink = fileNode.SelectSingleNode("downloadLink").InnerText,
+                    Size = double.Parse(fileNode.SelectSingleNode("size").InnerText, System.Globalization.CultureInfo.InvariantCulture),
                     OperatingSystem = App.ProductOperatingSystem
                 };
 
                 if (App.ProductOperatingSystem == OperatingSystem.Windows)
                 {
-                    XmlNodeList computedValues = value.SelectSingleNode("languages").SelectNodes("language");
+                    XmlNodeList languageNodes = fileNode.SelectSingleNode("languages").SelectNodes("language");
                     List<string> languages = new List<string>();
-                    foreach (XmlNode innerLanguage in computedValues)
+                    foreach (XmlNode languageNode in languageNodes)
                     {
-                        languages.Add(innerLanguage.InnerText);
+                        languages.Add(languageNode.InnerText);
                     }
                     
                     voice.Languages = languages;
                 }
                 else
                 {
-                    voice.Languages = new List<string> { value.SelectSingleNode("language").InnerText };
+                    voice.Languages = new List<string> { fileNode.SelectSingleNode("language").InnerText };
                 }
 
 
@@ -168,17 +168,17 @@ namespace USBCreator.View_Models
                 {
                     case InstallState.FullInstall:
                     case InstallState.ScreenRulerReplace:
-                        foreach (string innerLanguage in voice.Languages)
+                        foreach (string language in voice.Languages)
                         {
                             bool match = false;
                             if (App.ProductOperatingSystem == OperatingSystem.Windows)
                             {
-                                if (innerLanguage == App.UserSelectedLanguageCode)
+                                if (language == App.UserSelectedLanguageCode)
                                     match = !match;
                             }
                             else // macos
                             {
-                                if (innerLanguage == System.Globalization.CultureInfo.CurrentUICulture.Name)
+                                if (language == System.Globalization.CultureInfo.CurrentUICulture.Name)
                                     match = !match;
                             }
                             if (match)

@@ -24,7 +24,7 @@ namespace USBCreator.View_Models
             set { if (string.Equals(_currentStatus, value, StringComparison.Ordinal)) return; _currentStatus = value; OnPropertyChanged(new PropertyChangedEventArgs(nameof(CurrentStatus))); }
         }
 
-        private double mInstallProgress;
+        private double mBaseProgress;
         public double InstallProgress
         {
             get => mInstallProgressValue;
@@ -111,11 +111,11 @@ namespace USBCreator.View_Models
                 CurrentStatus = $"Downloading {itemToDownload.Name} ({mItemIndex + 1} of {mDownloads.Count})";
                 if (App.InstallState == InstallState.Upgrade || App.InstallState == InstallState.ScreenRulerUpgrade)
                 {
-                    mInstallProgress = 50.0 + (50.0 / (mDownloads.Count - 1.0) * (mItemIndex - 1.0));
+                    mBaseProgress = 50.0 + (50.0 / (mDownloads.Count - 1.0) * (mItemIndex - 1.0));
                 }
                 else
                 {
-                    mInstallProgress = 100.0 / mDownloads.Count * mItemIndex;
+                    mBaseProgress = 100.0 / mDownloads.Count * mItemIndex;
                 }
                 downloadLink = itemToDownload.Url;
                 await mDownloader.DownloadFileTaskAsync(new Uri(downloadLink), mDownloadPath); // main method that does the download
@@ -194,7 +194,7 @@ namespace USBCreator.View_Models
         private void DoExtraction()
         {
             CurrentStatus = "Extracting " + mDownloads[mItemIndex].Name + " to drive...";
-            mInstallProgress = (int)InstallProgress;
+            mBaseProgress = (int)InstallProgress;
             if ((mItemIndex == 0 && App.InstallState == InstallState.Upgrade) || App.InstallState == InstallState.ScreenRulerUpgrade) //.prod upgrade
             {
                 // Get the drive root for new temporary path, this will be used in Upgrade.
@@ -273,7 +273,7 @@ namespace USBCreator.View_Models
         private void DoUpgrade()
         {
             CurrentStatus = "Upgrading " + App.ProductDisplayName + "...";
-            mInstallProgress = (int)InstallProgress;
+            mBaseProgress = (int)InstallProgress;
             var diffGenerator = new DiffGenerator
             {
                 SourcePath = mOutputPath,   //output path is the downloaded folder temp path
@@ -304,8 +304,8 @@ namespace USBCreator.View_Models
             foreach (var file in diffGenerator.MissingFiles)
             {
                 var filePath = file.FullName;
-                var temppath = filePath.Replace(diffGenerator.SourcePath + "\\", "");
-                var destPath = Path.Combine(diffGenerator.DestinationPath, temppath);
+                var relativePath = filePath.Replace(diffGenerator.SourcePath + "\\", "");
+                var destPath = Path.Combine(diffGenerator.DestinationPath, relativePath);
 
                 actions.Add(() =>
                 {
@@ -346,13 +346,13 @@ namespace USBCreator.View_Models
 
             if (App.InstallState != InstallState.ScreenRulerInstall && App.InstallState != InstallState.ScreenRulerUpgrade)
             {
-                IEnumerable<Voice> source = App.Voices.Where((Voice voice) => voice.Name != null);
+                IEnumerable<Voice> selectedVoices = App.Voices.Where((Voice voice) => voice.Name != null);
                 if (App.InstallState == InstallState.Upgrade || App.InstallState == InstallState.Voices)
                 {
                     App.InstalledProducts.Voices.RemoveAll((Voice v) => v.OperatingSystem == App.ProductOperatingSystem);
                 }
 
-                App.InstalledProducts.Voices.AddRange(source);
+                App.InstalledProducts.Voices.AddRange(selectedVoices);
             }
 
             App.InstalledProducts.Save();
@@ -374,12 +374,12 @@ namespace USBCreator.View_Models
                 }
                 else
                 {
-                    offsetPercent = mInstallProgress + e.ProgressPercentage / (mDownloads.Count - 1.0) / 2.0 / 2.0;
+                    offsetPercent = mBaseProgress + e.ProgressPercentage / (mDownloads.Count - 1.0) / 2.0 / 2.0;
                 }
             }
             else
             {
-                offsetPercent = mInstallProgress + e.ProgressPercentage / (double)mDownloads.Count / 2.0;
+                offsetPercent = mBaseProgress + e.ProgressPercentage / (double)mDownloads.Count / 2.0;
             }
 
             InstallProgress = offsetPercent;
@@ -419,12 +419,12 @@ namespace USBCreator.View_Models
                 }
                 else
                 {
-                    offsetPercent = mInstallProgress + percent / (mDownloads.Count - 1.0) / 2.0 / 2.0;
+                    offsetPercent = mBaseProgress + percent / (mDownloads.Count - 1.0) / 2.0 / 2.0;
                 }
             }
             else
             {
-                offsetPercent = mInstallProgress + percent / (double)mDownloads.Count / 2.0;
+                offsetPercent = mBaseProgress + percent / (double)mDownloads.Count / 2.0;
             }
 
             InstallProgress = offsetPercent;
