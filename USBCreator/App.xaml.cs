@@ -150,19 +150,9 @@ namespace USBCreator
         public static OperatingSystem ProductOperatingSystem { get; set; }
         public static Version ProductVersion { get; set; }
 
-        static InstallState? installState = null;
-        public static InstallState? InstallState
-        {
-            get => installState;
-            set => installState = value;
-        }
+        public static InstallState? InstallState { get; set; }
 
-        static LicenceKeyState? licenceKeyState = null;
-        public static LicenceKeyState? LicenceKeyState
-        {
-            get => licenceKeyState;
-            set => licenceKeyState = value;
-        }
+        public static LicenceKeyState? LicenceKeyState { get; set; }
 
         public static string LicenceKey = "";
 
@@ -351,15 +341,8 @@ namespace USBCreator
             string requestURL =
                 "http://www.keyserver.example/licensing/activationcount.php?key=" + LicenceKey;
             XmlDocument doc = new XmlDocument();
-            try
-            {
-                doc.Load(requestURL);
-                return new ActivationCount(doc);
-            }
-            catch
-            {
-                throw;
-            }
+            doc.Load(requestURL);
+            return new ActivationCount(doc);
         }
 
         public static ActivationResult ActivateWithThisKey(string LicenceKey)
@@ -367,7 +350,7 @@ namespace USBCreator
             // Returns one of the three enumeration values
             XmlDocument doc = new XmlDocument();
             Random random = new Random();
-            string requestURL = "http://www.keyserver.example/licensing/license1.php?language=" + CultureInfo.CurrentCulture.Name + "" + "&fingerprint=" + random.Next() + "&key=" + LicenceKey;
+            string requestURL = "http://www.keyserver.example/licensing/license1.php?language=" + CultureInfo.CurrentCulture.Name + "&fingerprint=" + random.Next() + "&key=" + LicenceKey;
             try
             {
                 doc.Load(requestURL);

@@ -36,7 +36,7 @@ namespace USBCreator.View_Models
                     // For these two products the message leaves out the version number.
                     if (App.ProductDisplayName == "TalsatecView" || App.ProductDisplayName == "ScreenRuler")
                     {
-                        this.ConfirmText = "You are about to update " + App.ProductDisplayName + " to the latest" + " version.";
+                        this.ConfirmText = "You are about to update " + App.ProductDisplayName + " to the latest version.";
                     }
                     else
                     {

@@ -325,7 +325,7 @@ namespace USBCreator.View_Models
 
                 using (Extractor extractor = new Extractor())
                 {
-                    extractor.ErrorReceived += o => { System.Console.WriteLine(o); };
+                    extractor.ErrorReceived += o => { Console.WriteLine(o); };
                     // The voice archive holds a nested "Payload~" archive, which is unpacked into
                     // the same temp folder.
                     extractor.Extract(Path.Combine(selfExtractingVoicesFilePath, "Payload~"), selfExtractingVoicesFilePath);
@@ -360,7 +360,7 @@ namespace USBCreator.View_Models
                 {
                     extractor.ErrorReceived += o =>
                     {
-                        System.Console.WriteLine(o);
+                        Console.WriteLine(o);
                     };
                     extractor.Extract(this.mDownloadPath, Path.Combine(Path.GetTempPath(), "Talsatec Software", "USB Shortcuts"));
                 }
@@ -388,7 +388,7 @@ namespace USBCreator.View_Models
                     Path.GetTempPath(),
                     "Talsatec Software",
                     "USB Shortcuts",
-                    $"Start {App.ProductDisplayName}" + " DOT");
+                    $"Start {App.ProductDisplayName} DOT");
                 var dotHiddenAttribInfo = new FileInfo(shortcutDotHiddenSource);
                 // Assigning Attributes replaces every existing flag with Hidden alone.
                 dotHiddenAttribInfo.Attributes = FileAttributes.Hidden;
@@ -409,7 +409,7 @@ namespace USBCreator.View_Models
         {
             // TalsatecView is recorded under the name ScreenRuler, the same name removed in
             // replace mode.
-            Models.Product prod = new Models.Product
+            Product prod = new Product
             {
                 Name = App.ProductDisplayName == "TalsatecView" ? "ScreenRuler" : App.ProductDisplayName,
                 Version = App.ProductVersion,

@@ -97,7 +97,7 @@ namespace USBCreator.View_Models
 
         private void LoadLanguages()
         {
-            CultureInfo systemCulture = System.Globalization.CultureInfo.CurrentUICulture;
+            CultureInfo systemCulture = CultureInfo.CurrentUICulture;
             foreach (string talsatecLanguageName in App.TALSATEC_LANGUAGE_NAMES)
             {
                 CultureInfo culture = new CultureInfo(talsatecLanguageName);

@@ -210,7 +210,7 @@ namespace USBCreator.View_Models
         public void SelectVoices()
         {
             // 1 GB in MB
-            double? voicesSize = 1000;
+            double voicesSize = 1000;
             App.Voices = new List<Voice>();
             bool isRealSpeakEngineSelected = false;
             bool isRealSpeakSelected_ENU = false;

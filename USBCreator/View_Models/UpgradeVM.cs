@@ -97,7 +97,6 @@ namespace USBCreator.View_Models
             SetupDownloads();   // what you download depends on the setup state of the User's USB
             mItemIndex = 0;
 
-            string downloadLink;
             for (var i = 0; i < mDownloads.Count; i++, mItemIndex++)
             {
                 var itemToDownload = mDownloads[mItemIndex];
@@ -117,8 +116,7 @@ namespace USBCreator.View_Models
                 {
                     mBaseProgress = 100.0 / mDownloads.Count * mItemIndex;
                 }
-                downloadLink = itemToDownload.Url;
-                await mDownloader.DownloadFileTaskAsync(new Uri(downloadLink), mDownloadPath); // main method that does the download
+                await mDownloader.DownloadFileTaskAsync(new Uri(itemToDownload.Url), mDownloadPath); // main method that does the download
 
                 await Task.Run(DoExtraction); // actual extraction process for update
 
@@ -203,7 +201,7 @@ namespace USBCreator.View_Models
                 using (var extractor = new Extractor())
                 {
                     extractor.ProgressUpdated += ExtractionProgress; // Update progress bar
-                    extractor.ErrorReceived += (string err) => // No error event handler, send Exception to calling
+                    extractor.ErrorReceived += err => // No error event handler, send Exception to calling
                     {
                         if (err != "" && err != null)
                         {
@@ -222,7 +220,7 @@ namespace USBCreator.View_Models
                     {
 
                         extractor.ProgressUpdated += ExtractionProgress;
-                        extractor.ErrorReceived += (string err) =>
+                        extractor.ErrorReceived += err =>
                         {
                             if (err != "" && err != null)
                             {
@@ -241,7 +239,7 @@ namespace USBCreator.View_Models
                     using (var extractor = new Extractor())
                     {
                         extractor.ProgressUpdated += ExtractionProgress;
-                        extractor.ErrorReceived += (string err) =>
+                        extractor.ErrorReceived += err =>
                         {
                             if (err != "" && err != null)
                             {
@@ -254,14 +252,14 @@ namespace USBCreator.View_Models
 
                     using (var extractor = new Extractor())
                     {
-                        extractor.ErrorReceived += (string error) => { Console.WriteLine(error); };
+                        extractor.ErrorReceived += error => { Console.WriteLine(error); };
                         extractor.Extract(Path.Combine(mOutputPath, "Payload~"), mOutputPath);
                     }
 
                     var installDir = Path.Combine(mOutputPath, "Talsatec Software", "Vocalizer Expressive Voices");
                     var outputDir = Path.Combine(mDownloads[mItemIndex].TargetPath, "Voices");
                     Xcopy.CopyDir(installDir, outputDir);
-                    System.IO.Directory.Delete(mOutputPath, true);
+                    Directory.Delete(mOutputPath, true);
                 }
             }
         }
@@ -285,19 +283,19 @@ namespace USBCreator.View_Models
             foreach (var dir in diffGenerator.ExtraDirectories)
             {
                 var directory = dir.FullName;
-                actions.Add(() => { System.IO.Directory.Delete(directory, true); });
+                actions.Add(() => { Directory.Delete(directory, true); });
             }
 
             foreach (var file in diffGenerator.ExtraFiles)
             {
                 var filePath = file.FullName;
-                actions.Add(() => { System.IO.File.Delete(filePath); });
+                actions.Add(() => { File.Delete(filePath); });
             }
 
             foreach (var dir in diffGenerator.MissingDirectories)
             {
                 string sourceDirectory = dir.FullName;
-                var destinationDirectory = System.IO.Path.Combine(diffGenerator.DestinationPath, dir.Name);
+                var destinationDirectory = Path.Combine(diffGenerator.DestinationPath, dir.Name);
                 actions.Add(() => { DirectoryCopy(sourceDirectory, destinationDirectory); });
             }
 
@@ -320,7 +318,7 @@ namespace USBCreator.View_Models
                 UpgradeProgress(percent);
                 actions[i].Invoke();
             }
-            System.IO.Directory.Delete(mOutputPath, true);
+            Directory.Delete(mOutputPath, true);
         }
 
 
@@ -338,18 +336,15 @@ namespace USBCreator.View_Models
 
             if (App.InstallState == InstallState.Upgrade || App.InstallState == InstallState.ScreenRulerUpgrade)
             {
-                App.InstalledProducts.Products.Where((Product p) => p.OperatingSystem == App.ProductOperatingSystem).ToList().ForEach(delegate (Product p)
-                {
-                    p.Version = App.ProductVersion;
-                });
+                App.InstalledProducts.Products.Where(p => p.OperatingSystem == App.ProductOperatingSystem).ToList().ForEach(p => p.Version = App.ProductVersion);
             }
 
             if (App.InstallState != InstallState.ScreenRulerInstall && App.InstallState != InstallState.ScreenRulerUpgrade)
             {
-                IEnumerable<Voice> selectedVoices = App.Voices.Where((Voice voice) => voice.Name != null);
+                IEnumerable<Voice> selectedVoices = App.Voices.Where(voice => voice.Name != null);
                 if (App.InstallState == InstallState.Upgrade || App.InstallState == InstallState.Voices)
                 {
-                    App.InstalledProducts.Voices.RemoveAll((Voice v) => v.OperatingSystem == App.ProductOperatingSystem);
+                    App.InstalledProducts.Voices.RemoveAll(v => v.OperatingSystem == App.ProductOperatingSystem);
                 }
 
                 App.InstalledProducts.Voices.AddRange(selectedVoices);
