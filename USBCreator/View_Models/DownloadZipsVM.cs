@@ -229,11 +229,11 @@ namespace USBCreator.View_Models
             // product.
             if (di.DriveType == DriveType.Removable)
             {
-                if (App.ProductCodename == "SCREENRULER" && App.InstalledProducts.Products.Count() == 0)
+                if (App.ProductCodename == App.SCREENRULER_USB && App.InstalledProducts.Products.Count() == 0)
                 {
                     di.VolumeLabel = "SCREENRULER";
                 }
-                else if (App.ProductCodename == "CLAROVIEW" && App.InstalledProducts.Products.Count() == 0)
+                else if (App.ProductCodename == App.CLAROVIEW_USB && App.InstalledProducts.Products.Count() == 0)
                 {
                     di.VolumeLabel = "CLAROVIEW";
                 }

@@ -183,7 +183,7 @@ namespace USBCreator.View_Models
           {
             // An older installed version is upgraded. The two ScreenRuler-family codenames take
             // their own upgrade path.
-            if (App.ProductCodename == "SCREENRULER" || App.ProductCodename == "CLAROVIEW")
+            if (App.ProductCodename == App.SCREENRULER_USB || App.ProductCodename == App.CLAROVIEW_USB)
             {
               App.InstallState = InstallState.ScreenRulerUpgrade;
             }
@@ -196,7 +196,7 @@ namespace USBCreator.View_Models
           {
             // Same or newer version: the ScreenRuler family cannot go on, and other products only
             // add voices.
-            if (App.ProductCodename == "SCREENRULER" || App.ProductCodename == "CLAROVIEW")
+            if (App.ProductCodename == App.SCREENRULER_USB || App.ProductCodename == App.CLAROVIEW_USB)
             {
               App.InstallState = InstallState.NotValid;
             }
@@ -210,7 +210,7 @@ namespace USBCreator.View_Models
         else
         {
           // True only for the three editions listed. CLAROREAD SE is dealt with separately below.
-          bool isTalsatecRead = new[] { "CLAROREAD PLUS", "CLAROREAD PRO", "CLAROREAD STANDARD" }
+          bool isTalsatecRead = new[] { App.CLAROREAD_PLUS_USB, App.CLAROREAD_PRO_USB, App.CLAROREAD_STANDARD_USB }
                              .Where(talsatecRead => App.ProductCodename == talsatecRead)
                              .Count() > 0;
 
@@ -218,7 +218,7 @@ namespace USBCreator.View_Models
           // above.
           if (product.Name.Contains("ScreenRuler") || product.Name.Contains("TalsatecView"))
           {
-            if (App.ProductCodename == "CLAROREAD SE")
+            if (App.ProductCodename == App.CLAROREAD_SE_USB)
             {
               App.InstallState = InstallState.NotValid;
             }
@@ -261,9 +261,9 @@ namespace USBCreator.View_Models
         return;
       }
 
-      // Decimal gigabytes: 2 * 1,000,000,000 = 2,000,000,000 bytes, about 1.86 GiB. This check
-      // comes last, so licence and product errors are reported first.
-      if (drive.TotalFreeSpace < 2 * 1000000000L)
+      // Decimal gigabytes: 2,000,000,000 bytes, about 1.86 GiB. This check comes last, so licence
+      // and product errors are reported first.
+      if (drive.TotalFreeSpace < App.MINIMUM_USB_FREE_SPACE)
       {
         NotifyView(MessageType.Error, "You need to have 2 GB of free space on your drive.");
         return;
