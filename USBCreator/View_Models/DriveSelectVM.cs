@@ -278,10 +278,10 @@ namespace USBCreator.View_Models
     /// </summary>
     private void MonitorUSBDrives()
     {
-      ManagementEventWatcher watcher = new ManagementEventWatcher();
-      WqlEventQuery query = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2");
+      ManagementEventWatcher arrivalWatcher = new ManagementEventWatcher();
+      WqlEventQuery arrivalQuery = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2");
 
-      watcher.EventArrived += new EventArrivedEventHandler(async (o, e) =>
+      arrivalWatcher.EventArrived += new EventArrivedEventHandler(async (o, e) =>
       {
         // DriveName is the letter and colon, for example "E:".
         string driveName = (string)e.NewEvent.Properties["DriveName"].Value;
@@ -310,13 +310,13 @@ namespace USBCreator.View_Models
         }
       });
 
-      watcher.Query = query;
-      watcher.Start();
+      arrivalWatcher.Query = arrivalQuery;
+      arrivalWatcher.Start();
 
-      var watcher2 = new ManagementEventWatcher();
-      var query2 = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 3");
+      var removalWatcher = new ManagementEventWatcher();
+      var removalQuery = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 3");
 
-      watcher2.EventArrived += new EventArrivedEventHandler((o, e) =>
+      removalWatcher.EventArrived += new EventArrivedEventHandler((o, e) =>
       {
         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
         {
@@ -337,8 +337,8 @@ namespace USBCreator.View_Models
         }), new object[0]);
       });
 
-      watcher2.Query = query2;
-      watcher2.Start();
+      removalWatcher.Query = removalQuery;
+      removalWatcher.Start();
     }
 
     /// <summary>

@@ -323,7 +323,7 @@ namespace USBCreator.View_Models
 
 
         /// <summary>
-        /// Updates .prodxml file in the USB
+        /// Updates installed.xml on the USB drive
         /// </summary>
         private void UpdateInstalledXML()
         {
